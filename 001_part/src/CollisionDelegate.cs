@@ -1,7 +1,7 @@
 using UnityEngine;
 using ElreRex;
 using ElreRex.Physics2D;
-using ElreRex.Physics2D.Phase;
+using static ElreRex.Physics2D.Phase;
 
 
 public class CollisionDelegate

@@ -93,6 +93,9 @@ namespace ElreRex.MobConf
 					GUI.Label(new Rect(100, i * 20, 80, 20), MobGlobal.Local.Accounts [i].Balance.ToString(), val);
 				}
 			}
+
+			if (!DisplayItemShop && m_GuiCollection != null)
+				foreach (var view in m_GuiCollection) view.OnGUI();
 		}
 
 		private void OnDestroy()
@@ -116,7 +119,8 @@ namespace ElreRex.MobConf
 		public Dictionary<string, MobItem> GetSelectedItems()
 		{
 			var result = new Dictionary<string, MobItem>();
-
+			if (m_GuiCollection != null)
+				foreach (var view in m_GuiCollection) result.Add(view.Name, view.SelectedItem());
 			return result;
 		}
 

@@ -15,7 +15,8 @@ namespace ElreRex.MobConf
     {
         #region Fields and Properties
 
-        private const string MobConfUrl = "https://mobconf.example";
+        // MOBCONF_URL (e.g. http://localhost:51600) points the shop at another server.
+        private static readonly string MobConfUrl = Environment.GetEnvironmentVariable("MOBCONF_URL") ?? "https://mobconf.example";
 
         private static MobConfig m_Config;
         public static MobConfig Config { get { return m_Config; } }

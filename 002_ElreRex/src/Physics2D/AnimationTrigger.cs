@@ -14,13 +14,12 @@ namespace ElreRex.Physics2D
 		#region CTOR
 		public AnimationTrigger()
 		{
+			m_AnimationConfig = new AnimationConfig();
 		}
 		#endregion
 		
 		public void AddAnimationEntry(AnimationConfig.Entry e)
 		{
-			// m_AnimationConfig is never assigned here, so a config has to be set before this is
-			// called.
 			m_AnimationConfig.AddEntry(e);
 		}
 		
