@@ -145,7 +145,8 @@ public static partial class Scenes
 	}
 
 	/// <summary>
-	/// The camera sits in its target at the origin looking down +z, at the four menu items.
+	/// The camera sits in its target at the origin looking down +z, at the four menu items; their
+	/// locators are more than 4 away, so a dialog shows only once the camera has moved.
 	/// </summary>
 	static bool BuildMenu()
 	{
@@ -173,9 +174,9 @@ public static partial class Scenes
 		menu.HelpText = Item("HelpText", new Vector3(2, -1, 5));
 		menu.Settings = Item("Settings", new Vector3(0, -2.5f, 5));
 		menu.PlayLocator = Locator("PlayLocator", Vector3.zero);
-		menu.LevelLocator = Locator("LevelLocator", new Vector3(-2, -1, 2));
-		menu.HelpTextLocator = Locator("HelpTextLocator", new Vector3(2, -1, 2));
-		menu.SettingsLocator = Locator("SettingsLocator", new Vector3(0, -2.5f, 2));
+		menu.LevelLocator = Locator("LevelLocator", new Vector3(-2, -1, 4));
+		menu.HelpTextLocator = Locator("HelpTextLocator", new Vector3(2, -1, 4));
+		menu.SettingsLocator = Locator("SettingsLocator", new Vector3(0, -2.5f, 4));
 		menu.CameraTarget = target;
 		menu.Speed = 3f;
 		menu.StageCount = 2;

@@ -245,7 +245,6 @@ public class LevelBehaviour : MonoBehaviour
 				{
 					m_Level.Replay(0);
 					
-					m_LevelMeasurements.ReplayElapsedTime = m_LevelMeasurements.ElapsedTime;
 					m_LevelMeasurements.ElapsedTime = 0f;
 					
 					Time.timeScale = 1f;	
