@@ -9,9 +9,9 @@ using Grid2D = ElreRex.Fluid.Grid2D;
 // The library jobs L1-L3 as their callers use them (LibraryExample, the game's behaviours).
 public class LibraryTests
 {
-	static Grid2D.Container Blob(float push)
+	static Grid2D.Container Blob(float push, float vorticity = 0.1f)
 	{
-		FluidSettings fs = new FluidSettings { DiffusionIterations = 2, VelocityDiffusion = 0.5f, PressureDiffusion = 0.2f, PressureAccelleration = 2f, VelocityAdvection = 10f, PressureAdvection = 10f, Vorticity = 0.1f };
+		FluidSettings fs = new FluidSettings { DiffusionIterations = 2, VelocityDiffusion = 0.5f, PressureDiffusion = 0.2f, PressureAccelleration = 2f, VelocityAdvection = 10f, PressureAdvection = 10f, Vorticity = vorticity };
 		Grid2D.Container c = new Grid2D.Container(16, 16, fs, 0.1f);
 		for (int y = 5; y < 11; y++)
 			for (int x = 5; x < 11; x++)
@@ -36,6 +36,9 @@ public class LibraryTests
 		for (int i = 0; i < 10; i++) { still.Update(0.1f); pushed.Update(0.1f); }
 		Assert.Equal(36f, pushed.m_p0.Sum(), 2);
 		Assert.True(CentreX(pushed) > CentreX(still) + 0.1f);
+		Grid2D.Container swirled = Blob(1f), unswirled = Blob(1f, 0f);
+		swirled.Update(0.1f); unswirled.Update(0.1f);
+		Assert.NotEqual(unswirled.m_Vy0, swirled.m_Vy0); // the vorticity setting turns the flow
 
 		MeshData mesh = new MeshData();
 		Grid2D.Plug.CreateMesh(mesh, pushed.m_p0, 16, 16);
@@ -87,12 +90,34 @@ public class LibraryTests
 		Assert.Equal(3 * 5 * 6, mesh.triangles.Length);
 		Assert.Equal(river.GetHeight(2, 1), mesh.vertices[7].y, 4);
 
+		// The same bed away from the origin fills the same cells.
+		FluidGrid2D shifted = new FluidGrid2D(5, 4, 1f, bed.Select(v => v + new Vector3(10, 0, 10)).ToArray(), normals);
+		Assert.All(Enumerable.Range(0, 20), i => Assert.Equal(bed[i] + new Vector3(10, 0, 10), shifted.GetPosition(i % 5, i / 5)));
+
 		FluidVolume volume = new FluidVolume(10f);
 		volume.AppendWidth(0, 2);
 		volume.AppendWidth(-1, 3);
 		Assert.Equal(2f + 4f + 10f, volume.GetVolume(2.5f));
 		Assert.Equal(1.5f, volume.GetHeight(volume.GetVolume(1) + 2f), 4);
 		Assert.Equal(2f, volume.GetHeight(100f));
+	}
+
+	[Fact]
+	public void Grid1DFluidCarriesPressureAlongTheVelocity_FrictionSlowsBothWays()
+	{
+		// 100 cells, one pass of dt 0.1: pressure advection 5 moves a velocity of 2 by one cell.
+		var carried = new ElreRex.Fluid.Grid1D.Container(100, new FluidSettings { PressureAdvection = 5f }, 0.1f);
+		ElreRex.Fluid.Grid1D.Solver.SetField(carried.m_Vx0, 2f);
+		carried.m_p0[50] = 1f;
+		carried.Update(0.1f);
+		Assert.Equal(1f, carried.m_p0[51], 2);
+
+		var slowed = new ElreRex.Fluid.Grid1D.Container(100, new FluidSettings { VelocityFriction_b = 1f }, 0.1f);
+		slowed.m_Vx0[40] = 1f;
+		slowed.m_Vx0[60] = -1f;
+		slowed.Update(0.1f);
+		Assert.Equal(0.9f, slowed.m_Vx0[40], 2);
+		Assert.Equal(-0.9f, slowed.m_Vx0[60], 2);
 	}
 
 	[Fact]

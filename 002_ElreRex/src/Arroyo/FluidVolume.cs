@@ -66,10 +66,12 @@ public class FluidGrid2D
 
 	/// <summary>
 	/// Each vertex overwrites the cell it falls in, so when several vertices share a cell, the last
-	/// one wins. Cells no vertex hits keep zero position and normal.
+	/// one wins. Cells no vertex hits keep zero position and normal. The bounds start at the first
+	/// vertex, so they span the mesh alone.
 	/// </summary>
 	private void FillData( Vector3[] vertices, Vector3[] normals)
 	{
+		m_Bounds = new Bounds( vertices[0], Vector3.zero );
 		foreach( var v in vertices)
 		{
 			m_Bounds.Encapsulate( v );

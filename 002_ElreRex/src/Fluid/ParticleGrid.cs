@@ -27,10 +27,8 @@ namespace ElreRex.Fluid
 
 		public int Cell(int x, int y)
 		{
-			// Clamping to m_Width and not m_Width-1 lets x = m_Width fall onto the first cell of
-			// the next row.
-			int _x = Mathf.Clamp(x, 0, m_Width);
-			int _y = Mathf.Clamp(y, 0, m_Height);
+			int _x = Mathf.Clamp(x, 0, m_Width-1);
+			int _y = Mathf.Clamp(y, 0, m_Height-1);
 			return _x + _y * Width;
 		}
 
@@ -110,8 +108,8 @@ namespace ElreRex.Fluid
 			
 			// Positions are held just under the far edge so that the truncated cell index stays
 			// below Width and Height.
-			if (x1 < 0) {x1 = 0f;} else if (x1 > sizex) {x1 = sizex-0.0001f;}
-			if (y1 < 0) {y1 = 0f;} else if (y1 > sizey) {y1 = sizey-0.0001f;}
+			if (x1 < 0) {x1 = 0f;} else if (x1 >= sizex) {x1 = sizex-0.0001f;}
+			if (y1 < 0) {y1 = 0f;} else if (y1 >= sizey) {y1 = sizey-0.0001f;}
 			
 		}
 

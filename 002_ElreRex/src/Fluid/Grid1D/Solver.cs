@@ -90,14 +90,15 @@ namespace ElreRex.Fluid.Grid1D
 			for (int i = 0; i < Size; i++)
 			{
 				float v0 = rect.m_Vx0[i];
+				float v = Mathf.Abs(v0);
 				
-				if (v0 > 0)
+				if (v > 0)
 				{
-					float v1 = v0 - dt * (a * v0 * v0 + b * v0 + c);
+					float v1 = v - dt * (a * v * v + b * v + c);
 					
 					if (v1 < 0) { v1 = 0; }
-					// The ratio f only clamps v1 to zero. Only positive velocities are slowed.
-					float f = v1 / v0;
+					// The ratio f slows the speed and clamps it at zero; v0 * f keeps the direction.
+					float f = v1 / v;
 					
 					rect.m_Vx0[i] = v0 * f;
 				}
@@ -186,8 +187,7 @@ namespace ElreRex.Fluid.Grid1D
 				int ip = i + 0;
 				float v = (rect.m_Vx0[ip] - rect.m_GlobalVelocity) * s;
 				
-				// The velocity has already been multiplied by s and is multiplied by s again here.
-				float i0 = i + v * s;
+				float i0 = i + v;
 				
 				Collide(ref i0, rect);
 				

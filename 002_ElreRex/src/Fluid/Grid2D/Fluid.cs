@@ -98,8 +98,7 @@ namespace ElreRex.Fluid.Grid2D
     			}
     		}
 
-    		// Confinement writes its force only into m_Vx1/m_Vy1 and overwrites m_p1, which the
-    		// forward advection below then overwrites again without reading it.
+    		// Confinement adds its force to the velocities, using m_Vx1/m_Vy1 and m_p1 as scratch.
     		Solver.VorticityConfinement( m_FluidSettings.Vorticity, this );
 
     		if ( m_FluidSettings.Gravity != 0.0f )
@@ -472,7 +471,8 @@ namespace ElreRex.Fluid.Grid2D
 		/// <summary>
 		/// Curl magnitude is stored in m_p1 with a zeroed border; the gradient loop starts at 2 so
 		/// every read stays in cells whose curl was computed. 1e-6 keeps a flat curl field from
-		/// dividing by zero.
+		/// dividing by zero. The force, scaled by scale, is gathered in m_Vx1/m_Vy1 and then added
+		/// to the velocities over dt.
 		/// </summary>
 		static public void VorticityConfinement(float scale, Container rect )
 		{
@@ -511,9 +511,15 @@ namespace ElreRex.Fluid.Grid2D
 	                // get Curl with vector
 	                float  OmegaC = Curl(x, y, rect);
 	                
-	                rect.m_Vx1[ rect.Cell(x,y) ] = -dCurl_dy * OmegaC;
-	                rect.m_Vy1[rect.Cell(x,y)] = dCurl_dx * OmegaC;
+	                rect.m_Vx1[ rect.Cell(x,y) ] = -dCurl_dy * OmegaC * scale;
+	                rect.m_Vy1[rect.Cell(x,y)] = dCurl_dx * OmegaC * scale;
 	            }
+	        }
+
+	        for (int i = 0; i < rect.m_Size; ++i)
+	        {
+	            rect.m_Vx0[i] += rect.m_Vx1[i] * rect.m_dt;
+	            rect.m_Vy0[i] += rect.m_Vy1[i] * rect.m_dt;
 	        }
 		}
 
