@@ -32,11 +32,12 @@ public class ShopTests : IDisposable
     public void Dispose() { Engine.Reset(); foreach (var d in temps) Directory.Delete(d, true); }
     static void ServerVersion(int v) => File.WriteAllText(Server.ConfigPath, ConfigXml.Replace("<Version>1</Version>", "<Version>" + v + "</Version>"));
 
-    static MobConfigBehaviour Shop(bool network = false, bool display = true, bool initialFile = true)
+    static MobConfigBehaviour Shop(bool network = false, bool display = true, bool initialFile = true, int project = 1)
     {
         Engine.LoadScene("Shop");
         if (!initialFile) File.Delete(Path.Combine(Application.dataPath, "InitialMob.Conf"));
         var shop = Engine.Find<MobConfigBehaviour>();
+        shop.ProjectId = project;
         shop.UseNetwork = network;
         shop.DisplayItemShop = display;
         Engine.Frames(30);
@@ -68,6 +69,12 @@ public class ShopTests : IDisposable
         Shop(initialFile: false);
         Assert.Equal(1, Saved<MobConfig>("Mob.Conf").Project);
         Assert.Contains("Coins", Labels());
+
+        Application.persistentDataPath = Temp();
+        Shop(initialFile: false, project: 7); // a project the server doesn't have: nothing to download
+        Engine.Quit();
+        Assert.Contains("MobConf: No config recieved", Engine.Log);
+        Assert.DoesNotContain(Engine.Log, l => l.Contains("Exception"));
     }
 
     [Fact]
@@ -77,6 +84,10 @@ public class ShopTests : IDisposable
         Assert.Contains(Engine.Drawn, d => d.Kind == "quad");
         Run("click 660 70;frames 40;drag 900 400 300 400 10;frames 30"); // Hats, swipe "Top Hat" open
         Assert.Contains("Requirements: 10 Coins Black Duck ", Labels());
+        Screen.height = 2560;
+        Engine.Frame();
+        Assert.Equal(256, Engine.Drawn.Single(d => d.Text == "Top Hat").FontSize); // the headline on a tall screen
+        Screen.height = 768;
         Run("click 870 690;frames 5"); // Buy
         Assert.Contains("Requires Black Duck", Engine.Log);
         Assert.DoesNotContain("Are you shure??", Labels());

@@ -61,6 +61,8 @@ namespace ElreRex.MobConf
 		{
 			// MobGlobal must be set up first because Config and Local are read from it below.
 			MobGlobal.Initialize(this.ProjectId, this.UseNetwork, this.GetComponent<GuiRepository>(), this.GetComponent<GuiEventHandler>());
+			if (MobGlobal.Config == null)
+				return;
 
 			m_ItemCollections = MobGlobal.Config.GetDictionary();
 			// Play time is measured from Start, not from scene load.
@@ -70,7 +72,7 @@ namespace ElreRex.MobConf
 
 		private void Update()
 		{
-			if (DisplayItemShop)
+			if (DisplayItemShop && m_GuiItemCollectionBar != null)
 			{
 				m_GuiItemCollectionBar.Update();
 			}
@@ -102,6 +104,8 @@ namespace ElreRex.MobConf
 		{
 			// Destroying this object, such as on a scene change, records the elapsed minutes as
 			// level time and saves.
+			if (MobGlobal.Local == null)
+				return;
 			MobGlobal.Local.AddStatisticsLevel((float)DateTime.Now.Subtract(m_StartupTime).TotalMinutes);
 			MobGlobal.SaveLocalConfig();
 		}
@@ -110,6 +114,8 @@ namespace ElreRex.MobConf
 		{
 			// On quit the same elapsed time is also recorded as game time; OnDestroy usually
 			// follows and records it as level time too.
+			if (MobGlobal.Local == null)
+				return;
 			MobGlobal.Local.AddStatisticsGame((float)DateTime.Now.Subtract(m_StartupTime).TotalMinutes);
 			MobGlobal.SaveLocalConfig();
 		}

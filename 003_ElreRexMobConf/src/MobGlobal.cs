@@ -48,6 +48,8 @@ namespace ElreRex.MobConf
             InitFileNames();
 
             ConfigInitialize(useNetwork);
+            if (m_Config == null)
+                return;
 
             if (useNetwork)
             {
@@ -75,6 +77,14 @@ namespace ElreRex.MobConf
                     MobConfig mobConfig;
                     if (MobSerializeable.TryDeserializeEncrypted<MobConfig>(www.bytes, out mobConfig))
                         File.WriteAllBytes(m_MobConfigFileName, www.bytes);
+                    else
+                    {
+                        // Without a config there is no shop: Config and Local stay null.
+                        Debug.LogError("MobConf: No config recieved");
+                        m_Config = null;
+                        m_Local = null;
+                        return;
+                    }
                 }
             }
 

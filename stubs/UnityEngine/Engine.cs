@@ -16,6 +16,8 @@ public partial class DrawCall
     public Rect Rect;
     public string Text;
     public Texture Texture;
+    /// <summary>A label's font size from its style; 0 for the default.</summary>
+    public int FontSize;
 }
 
 public static partial class Engine

@@ -39,7 +39,7 @@ public static partial class GUI
     internal static void End() { if (Input.GetMouseButtonUp(0)) GUIUtility.hotControl = 0; }
 
     public static void Label(Rect position, string text) => Draw("label", position, text, null);
-    public static void Label(Rect position, string text, GUIStyle style) => Draw("label", position, text, null);
+    public static void Label(Rect position, string text, GUIStyle style) => Engine.Drawn.Add(new DrawCall { Kind = "label", Rect = position, Text = text, FontSize = style.fontSize });
     public static void DrawTexture(Rect position, Texture image) => Draw("texture", position, null, image);
     public static bool Button(Rect position, Texture image) => Press(position, null, image);
     public static bool Button(Rect position, Texture image, GUIStyle style) => Press(position, null, image);

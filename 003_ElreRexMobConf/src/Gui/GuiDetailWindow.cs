@@ -134,17 +134,17 @@ namespace ElreRex.MobConf.Gui
                 MobGlobal.GuiRepository.RenderText(
                     new Rect(0, 0,
                     Screen.width, Screen.height * 0.25f),
-                    m_Headline, (byte)(Screen.height / 10));
+                    m_Headline, (int)(Screen.height / 10));
 
                 MobGlobal.GuiRepository.RenderText(
                     new Rect(0, Screen.height * 0.25f,
                     Screen.width, Screen.height * 0.25f),
-                    m_Requirements, (byte)(Screen.height / 16));
+                    m_Requirements, (int)(Screen.height / 16));
 
                 MobGlobal.GuiRepository.RenderText(
                     new Rect(0, Screen.height * 0.5f,
                     Screen.width, Screen.height * 0.25f),
-                    m_Description, (byte)(Screen.height / 16));
+                    m_Description, (int)(Screen.height / 16));
             }
             else
             {
@@ -152,7 +152,7 @@ namespace ElreRex.MobConf.Gui
                 MobGlobal.GuiRepository.RenderText(
                     new Rect(Screen.width * 0.25f, Screen.height * 0.15f,
                     Screen.width * 0.5f, Screen.height * 0.5f),
-                    "Are you shure??", (byte)(Screen.height * 0.07f));
+                    "Are you shure??", (int)(Screen.height * 0.07f));
 
             }
 

@@ -10,6 +10,7 @@ namespace ElreRex.MobConf.Gui
     class GuiItemBar : IGuiMouseEvent
     {
         GuiListEntry[] m_GuiListEntries;
+        MobItem[] m_Items;
         Rect m_BarRect;
 
         int m_ItemTextureSize;
@@ -53,6 +54,7 @@ namespace ElreRex.MobConf.Gui
             m_BarRect = itemBarRect;
             m_ArrowTexture = MobGlobal.GuiRepository.Register(MobGlobal.Config.GuiElements[MobGlobal.Config.ArrowGuiElement].ButtonSelected);
             m_GuiListEntries = new GuiListEntry[items.Length];
+            m_Items = items;
 
             MobGlobal.GuiEventHandler.Register(m_BarRect, this);
             for (int i = 0; i < items.Length; i++)
@@ -151,6 +153,7 @@ namespace ElreRex.MobConf.Gui
                         // The setter with true only stores the flag, so open entries are not
                         // reset.
                         ShowSubmenu = true;
+                        ShowSubmenuItem = m_Items[i];
                     }
 
                     m_GuiListEntries[i].Update(new Rect(listentryPosition.x, listentryPosition.y, m_BarRect.width, m_ItemTextureSize), (Visible) ? m_BarVerticalScrollOffset : 0, Visible, position);

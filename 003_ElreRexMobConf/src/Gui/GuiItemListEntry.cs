@@ -129,7 +129,7 @@ namespace ElreRex.MobConf.Gui
 
             if (visible)
             {
-                MobGlobal.GuiRepository.RenderText(new Rect(rect.x + rect.height, rect.y, rect.width - rect.height * 2, rect.height), m_MobItem.Name + "\n" + m_MobItem.RequirementString + "\n" + m_MobItem.Description, (byte)(rect.height / 5));
+                MobGlobal.GuiRepository.RenderText(new Rect(rect.x + rect.height, rect.y, rect.width - rect.height * 2, rect.height), m_MobItem.Name + "\n" + m_MobItem.RequirementString + "\n" + m_MobItem.Description, (int)(rect.height / 5));
                 // The arrow fades while the bar scrolls vertically, from alpha 1 at offset 0 to 0
                 // at 100 pixels; at 50 pixels it is (1 - 0.5)^2 = 0.25.
                 MobGlobal.GuiRepository.RenderElement(new Rect(rect.xMax - m_Offset.x - rect.height, rect.y, rect.height, rect.height), m_ArrowTexture, Mathf.Pow(1 - Mathf.Clamp01(Mathf.Abs(verticalOffset) * 0.01f), 2));

@@ -53,6 +53,9 @@ namespace ElreRex.MobConf.Gui
 
 		public void Initialize(short maxInstances)
 		{
+			// A new Initialize replaces the atlas and material of the last one.
+			if (m_CombinedTexture != null) Destroy(m_CombinedTexture);
+			if (m_RenderMat != null) Destroy(m_RenderMat);
 			m_CombinedTexture = new Texture2D(1024, 1024);
 			// Padding 4, max size 1024; textures too large to fit are scaled down, and the
 			// returned rects are in 0..1 UV space.
@@ -71,7 +74,7 @@ namespace ElreRex.MobConf.Gui
 			// maxInstances labels per frame throws.
 			m_DrawTextRects = new Rect[maxInstances];
 			m_DrawText = new string[maxInstances];
-			m_DrawTextSize = new byte[maxInstances];
+			m_DrawTextSize = new int[maxInstances];
 
 			m_RenderMat = new Material(Shader.Find("Particles/Alpha Blended"));
 		}
@@ -108,9 +111,9 @@ namespace ElreRex.MobConf.Gui
 
 		private Rect[] m_DrawTextRects;
 		private string[] m_DrawText;
-		private byte[] m_DrawTextSize;
+		private int[] m_DrawTextSize;
 
-		public void RenderText(Rect position, string text, byte size)
+		public void RenderText(Rect position, string text, int size)
 		{
 			// The first RenderText after an OnGUI pass starts a fresh label list, so labels queued
 			// in one frame replace those of the last.

@@ -68,8 +68,8 @@ namespace ElreRex.MobConf.Gui
 				// that slot.
 				if(Vector2.Distance(new Vector2(m_Rect.xMin + i * m_SlotSize, m_Rect.yMin), position) < 10)
 				{
-					// The snap position is the bar's own corner, not the matched slot's.
-					newPosition = new Vector2(m_Rect.xMin, m_Rect.yMin);
+					// Snaps to the matched slot's corner.
+					newPosition = new Vector2(m_Rect.xMin + i * m_SlotSize, m_Rect.yMin);
 					m_ActiveItemAlpha[i] = 0.5f;
 					return true;
 				}

@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 namespace ElreRex.MobConf.Protocol
 {
     [System.Serializable]
-    internal struct CommandAccept
+    public struct CommandAccept
     {
         private System.Guid m_ID;
         public System.Guid ID { get { return m_ID; } set { m_ID = value; } }

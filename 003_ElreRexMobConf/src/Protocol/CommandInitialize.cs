@@ -4,7 +4,7 @@ using System.Xml.Serialization;
 namespace ElreRex.MobConf.Protocol
 {
     [System.Serializable]
-    internal struct CommandInitialize
+    public struct CommandInitialize
     {
         public string Serialize()
         {

@@ -29,8 +29,7 @@ namespace ElreRex.MobConf.Protocol
 
     /// <summary>
     /// The server's answer, encrypted with the same Passwd: the command's ID, whether it was
-    /// accepted, and its data. (CommandAccept holds the same pair but is internal, which
-    /// XmlSerializer refuses.)
+    /// accepted, and its data.
     /// </summary>
     public class MobAnswer : MobSerializeable
     {
