@@ -111,7 +111,7 @@ public static partial class Scenes
 		pool.AddComponent<LineRenderer>();
 		FluidObject fluid = pool.AddComponent<FluidObject>();
 		fluid.Avatar = avatar;
-		fluid.Speed = 0.0001f;
+		fluid.Speed = 0.00003f; // a slow current: 0.1 of a cell a solver step
 
 		GameObject bubbles = Make("Bubbles", new Vector3(15, 1, 1));
 		bubbles.AddComponent<ParticleEmitter>();
